@@ -59,13 +59,9 @@ internal static class TaskExtension
     {
         return Task.Run(() =>
         {
-            var kept = _textAfterCheque;
-            if (kept == null)
-                return;
-
             billTask.TextAfterCheque ??= new Document();
             billTask.TextAfterCheque.Markup ??= new XElement("doc");
-            billTask.TextAfterCheque.Markup.Add(kept.Elements());
+            billTask.TextAfterCheque.Markup.Add(_textAfterCheque?.Elements());
         });
     }
 
