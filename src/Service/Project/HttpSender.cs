@@ -42,8 +42,6 @@ namespace Resto.Front.Api.DalneNex.Service.Project
 
             // Each request, including the token request, fails after 30 seconds.
             _httpClient.Timeout = TimeSpan.FromSeconds(_defaultWaitingTime);
-            // The endpoint setting must be a valid absolute URI, or the constructor throws.
-            _httpClient.BaseAddress = new Uri(_pluginCashRegisterSettings.EndpointSetting.Value);
         }
 
         #endregion
@@ -92,10 +90,12 @@ namespace Resto.Front.Api.DalneNex.Service.Project
             // Every request waits a fixed 100 ms first, including token requests.
             await Task.Delay(_requestDelay);
 
-            var httpRequestMessage = new HttpRequestMessage(sendConfigAttribute.Method, sendConfigAttribute.Url);
-
             try
             {
+                // Each request goes to the endpoint of the current settings.
+                var httpRequestMessage = new HttpRequestMessage(sendConfigAttribute.Method,
+                    new Uri(new Uri(_pluginCashRegisterSettings.EndpointSetting.Value), sendConfigAttribute.Url));
+
                 // A null request is sent with no body.
                 if (request != null)
                 {

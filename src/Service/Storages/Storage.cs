@@ -54,9 +54,9 @@ namespace Resto.Front.Api.DalneNex.Service.Storages
                             return;
                         }
 
-                        // The stored items are replaced as a whole. A null collection is created
-                        // first so the new items can be added.
-                        existsVatRateEntity.Items?.Clear();
+                        // The stored items are deleted and replaced as a whole. A null collection is
+                        // created first so the new items can be added.
+                        dbContext.Set<VatItem>().RemoveRange(existsVatRateEntity.Items?.ToList() ?? new System.Collections.Generic.List<VatItem>());
                         existsVatRateEntity.Items ??= new System.Collections.Generic.List<VatItem>();
                         foreach (var item in vatRateResponse.Items) existsVatRateEntity.Items.Add(item);
                     }
