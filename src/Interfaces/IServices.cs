@@ -23,8 +23,6 @@ internal interface IPluginCashRegisterSettings
 {
     DeviceSettings DeviceSettings { get; }
 
-    Guid DeviceId { get; }
-
     DeviceStringSetting EndpointSetting { get; }
 
     DeviceStringSetting ClientIdSettings { get; }
@@ -34,8 +32,6 @@ internal interface IPluginCashRegisterSettings
     DeviceStringSetting RegistrationIdSettings { get; }
 
     DeviceStringSetting CashRegisterIdSettings { get; }
-
-    DeviceBooleanSetting ShouldShowBanquetFullPrepaymentWarningSettings { get; }
 
     DeviceStringSetting NoPrintReceiptTemplateSettings { get; }
 
