@@ -8,6 +8,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using System.Web;
 using Newtonsoft.Json;
 
 namespace FiscalService
@@ -107,7 +108,7 @@ namespace FiscalService
             string body;
             using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
 
-            if (path == "oauth/token" && method == "POST") return IssueToken(ParseForm(body));
+            if (path == "oauth/token" && method == "POST") return IssueToken(body);
             Authorize(request.Headers["Authorization"]);
 
             if (segments.Length >= 4 && segments[0] == "api" && segments[1] == "v1")
@@ -144,23 +145,10 @@ namespace FiscalService
         private static T Read<T>(string body) where T : class, new() =>
             string.IsNullOrWhiteSpace(body) ? new T() : JsonConvert.DeserializeObject<T>(body, ReadSettings) ?? new T();
 
-        private static Dictionary<string, string> ParseForm(string body)
+        private object IssueToken(string body)
         {
-            var form = new Dictionary<string, string>();
-            foreach (var pair in body.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                var parts = pair.Split(new[] { '=' }, 2);
-                string Decode(string s) => Uri.UnescapeDataString(s.Replace('+', ' '));
-                form[Decode(parts[0])] = parts.Length > 1 ? Decode(parts[1]) : "";
-            }
-            return form;
-        }
-
-        private object IssueToken(Dictionary<string, string> form)
-        {
-            form.TryGetValue("client_id", out var id);
-            form.TryGetValue("client_secret", out var secret);
-            if (id != _clientId || secret != _clientSecret) throw new FiscalError(401, "invalid client_id or client_secret");
+            var form = HttpUtility.ParseQueryString(body);
+            if (form["client_id"] != _clientId || form["client_secret"] != _clientSecret) throw new FiscalError(401, "invalid client_id or client_secret");
             var bytes = new byte[32];
             using (var random = RandomNumberGenerator.Create()) random.GetBytes(bytes);
             var token = Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');

@@ -192,7 +192,7 @@ namespace FiscalService
         }
 
         /// <summary>X report (day so far) or Z report (closes the day and opens the next one).</summary>
-        public object Report(bool z)
+        public Dictionary<string, object> Report(bool z)
         {
             lock (_sync)
             {
@@ -216,16 +216,9 @@ namespace FiscalService
                 if (z) text.Line($"Fiscal day {_day} closed");
                 Footer(text, doc, null, 0, at);
 
-                var body = text.ToString();
-                var signature = Sign(doc, body);
-                var requestNumber = RequestNumber(doc);
-                var reply = new
-                {
-                    status = "Success", registration_id = RegistrationId, request_number = requestNumber, document_number = doc,
-                    vmi_response = Vmi(requestNumber, doc, 0, 0, signature, at, z ? "Z_REPORT" : "X_REPORT"),
-                    receipt_txt = body, document_signature = signature, fiscal_day_number = _day,
-                    message = z ? $"Fiscal day {_day} closed, day {_day + 1} opened" : $"X report for fiscal day {_day}",
-                };
+                var reply = Reply(null, doc, false, 0, z ? "Z_REPORT" : "X_REPORT", text.ToString(), at);
+                reply["fiscal_day_number"] = _day;
+                reply["message"] = z ? $"Fiscal day {_day} closed, day {_day + 1} opened" : $"X report for fiscal day {_day}";
                 if (z)
                 {
                     _day++;

@@ -186,9 +186,7 @@ namespace FrontHost
             {
                 var device = Device();
                 device.Stop();
-                Operations.DeviceInfos[device.DeviceId].State = State.Stopped;
                 device.RemoveDevice();
-                Operations.DeviceInfos[device.DeviceId].State = State.Removed;
                 Say($"device {device.DeviceId} stopped and removed");
                 if (Plugin == null) Say($"no plug-in object to dispose (its constructor did not return)");
                 Plugin?.Dispose();
@@ -207,11 +205,10 @@ namespace FrontHost
                     setting.Value = value;
             }
             var deviceId = settings.DeviceId = Guid.NewGuid();
-            Operations.DeviceInfos[deviceId] = new DeviceInfo { State = State.Stopped, Comment = "Created by the host", Settings = settings };
+            Operations.DeviceInfos[deviceId] = new DeviceInfo { Settings = settings };
             var device = _devices[deviceId] = CashRegister = factory.Create(deviceId, settings);
             Operations.PointsOfSale.Add(new PointOfSale { CashRegister = new CashRegisterInfo { Id = deviceId } });
             device.Start();
-            Operations.DeviceInfos[deviceId].State = State.Work;
             Say($"device {deviceId} ({device.DeviceName}) started");
             SayAll(settings.FiscalRegisterTaxItems?.Select(tax => FormattableString.Invariant($"  tax {tax.Code}: {tax.TaxPercent}% {tax.Name}, active {tax.IsActive}")));
             SayAll(settings.FiscalRegisterPaymentTypes?.Select(payment => $"  payment type {payment.Id}: {payment.Name}"));

@@ -35,7 +35,7 @@ internal sealed class TestHost : IDisposable
         return Output.ToString().Substring(start);
     }
 
-    /// <summary>Points the next 'device' command at the service, or at nothing when it is null.</summary>
+    /// <summary>Sets the device settings that the next 'device' command takes from the environment.</summary>
     public static void DeviceEnvironment(int port, string clientId, string secret = "secret")
     {
         Environment.SetEnvironmentVariable("FRONT_ENDPOINT", $"http://127.0.0.1:{port}/");
