@@ -263,12 +263,12 @@ namespace FrontHost
             return parsed.Items.Count > 0 ? parsed : throw new UsageException();
         }
 
-        private Order MakeOrder(int number, OrderArgs args)
+        private Order MakeOrder(int number, OrderArgs args, bool isRefund = false)
         {
             var order = GetOrder(number);
             if (order == null)
                 Operations.Orders.Add(order = new Order { Id = Guid.NewGuid(), Number = number });
-            else if (order.Status == OrderStatus.Closed)
+            else if (order.Status == OrderStatus.Closed && !isRefund)
                 throw new InvalidOperationException($"Order {number} is already closed.");
             order.FullSum = args.Items.Sum(item => item.Quantity * item.Price);
             order.ResultSum = order.FullSum - args.Discount;
@@ -277,7 +277,7 @@ namespace FrontHost
             return order;
         }
 
-        /// <summary>Sale lines; the discount is split over them by their sums, the rest on the last line.</summary>
+        /// <summary>Sale lines; the discount is split over them by their sums, the rest on the last line, so no cheque-level discount is left.</summary>
         private List<ChequeSale> Sales(OrderArgs args, bool withTaxIds)
         {
             var taxes = DeviceSettings?.FiscalRegisterTaxItems ?? new List<FiscalRegisterTaxItem>();
@@ -305,11 +305,11 @@ namespace FrontHost
             var number = Int(At(a, 0));
             var pastOrderId = isRefund ? GetOrder(Int(At(a, 1)))?.Id ?? Guid.NewGuid() : (Guid?)null;
             var args = ParseOrderArgs(a.Skip(isRefund ? 2 : 1));
-            var order = MakeOrder(number, args);
+            var order = MakeOrder(number, args, isRefund);
             var task = LastChequeTask = new ChequeTask
             {
                 Id = Guid.NewGuid(), OrderId = order.Id, OrderNumber = number, IsRefund = isRefund, Sales = Sales(args, true),
-                DiscountSum = args.Discount, ResultSum = order.ResultSum, TableNumberLocalized = $"Order {number}",
+                ResultSum = order.ResultSum, TableNumberLocalized = $"Order {number}",
                 TextBeforeCheque = EmptyDocument(), TextAfterCheque = EmptyDocument(),
             };
             if (args.Prepaid > 0)
@@ -362,7 +362,7 @@ namespace FrontHost
                 throw new InvalidOperationException("The resolved point of sale has no device of this host.");
             LastBillTask = new BillTask
             {
-                Id = Guid.NewGuid(), OrderId = order.Id, OrderNumber = number, Sales = Sales(args, false), DiscountSum = args.Discount,
+                Id = Guid.NewGuid(), OrderId = order.Id, OrderNumber = number, Sales = Sales(args, false),
                 ResultSum = order.ResultSum, TableNumberLocalized = $"Order {number}", TextBeforeCheque = EmptyDocument(), TextAfterCheque = null,
             };
             Show(device.DoBillCheque(LastBillTask, ViewManager));
