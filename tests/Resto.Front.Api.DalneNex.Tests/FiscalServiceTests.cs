@@ -37,7 +37,7 @@ public sealed class FiscalServiceTests : IDisposable
     private static string StartAndSell(int order)
     {
         using var host = new TestHost();
-        return host.Run("device") + host.Run($"sale {order} Soup:1:10:20");
+        return host.Run("device") + host.Run($"sale {order} Soup:1:10:20") + host.Run("z");
     }
 
     private static string Between(string text, string from, string to)
@@ -65,6 +65,7 @@ public sealed class FiscalServiceTests : IDisposable
         var sale = host.Run("sale 8001 Soup:2:5.5:20 Tea:1:3:10 discount=1 cash=6 card=7");
         var saleResult = host.Host.LastResult;
         var refund = host.Run("refund 8002 8001 Tea:1:3:10");
+        var secondRefund = host.Run("refund 8002 8001 Soup:1:5.5:20 card=5.5");
 
         var document = Between(sale, "Document no", "\n");
         Assert.Contains("[print Receipt printer]", sale);
@@ -80,6 +81,7 @@ public sealed class FiscalServiceTests : IDisposable
         Assert.Equal(document, host.Host.Operations.CustomData["PRIROLINFiscalRegister-Return:8001"]);
 
         Assert.Equal(document, Between(refund, "Returned document", "\n"));
+        Assert.Equal(document, Between(secondRefund, "Returned document", "\n"));
         Assert.Equal(3m, host.Host.LastResult.CashSum);
     }
 
@@ -113,6 +115,7 @@ public sealed class FiscalServiceTests : IDisposable
         Assert.Equal(50m, afterPayIn);
         Assert.Equal(30m, afterPayOut);
         Assert.Contains("[popup error] withdrawal 1000.00 exceeds the cash balance 30.00", tooMuch);
+        Assert.Contains("Error: withdrawal 1000.00 exceeds the cash balance 30.00", tooMuch);
         Assert.Equal(30m, host.Host.LastResult.CashSum);
         Assert.Contains("[print Report printer]", x);
         Assert.Contains("X REPORT", x);
@@ -148,6 +151,7 @@ public sealed class FiscalServiceTests : IDisposable
             Assert.Contains("[message] Resto.Front.Api.DalneNex: Error receiving the access token of the fiscal service", output);
             Assert.Contains("Error: Error receiving the access token of the fiscal service", output);
             Assert.DoesNotContain("[print", output);
+            Assert.DoesNotContain("cash sum", output);
         }
     }
 }

@@ -23,7 +23,7 @@ public class InvoiceRequestTests
         TableNumberLocalized = "Table 5",
         Sales =
         {
-            new ChequeSale { Name = "Soup", Amount = 2, Price = 5, DiscountSum = 1, ItemCategory = "pcs", TaxId = "A" },
+            new ChequeSale { Name = "Soup", Amount = 2, Price = 5, DiscountSum = 1, IncreaseSum = 0.25m, ItemCategory = "pcs", TaxId = "A" },
             new ChequeSale { Name = "Tea", Amount = 1, Price = 3, IncreaseSum = 0.5m, ItemCategory = "pcs", TaxId = "B" },
         },
         CardPayments = { new ChequePayment { Sum = 4 } },
@@ -63,6 +63,7 @@ public class InvoiceRequestTests
         Assert.Equal(2m, (decimal)items[0]["quantity"]);
         Assert.Equal(5m, (decimal)items[0]["unit_price"]);
         Assert.Equal("discount:amount:1", $"{items[0]["discounts_additions"][0]["type"]}:{items[0]["discounts_additions"][0]["mode"]}:{items[0]["discounts_additions"][0]["amount"]}");
+        Assert.Equal("addition:amount:0.25", $"{items[0]["discounts_additions"][1]["type"]}:{items[0]["discounts_additions"][1]["mode"]}:{items[0]["discounts_additions"][1]["amount"]}");
         Assert.Equal("addition:amount:0.5", $"{items[1]["discounts_additions"][0]["type"]}:{items[1]["discounts_additions"][0]["mode"]}:{items[1]["discounts_additions"][0]["amount"]}");
         Assert.Equal(new[] { "2:Card:4", "1:Cash:5.5" }, json["payments"].Select(p => $"{p["payment_type"]}:{p["payment_type_name"]}:{p["amount"]}"));
 
@@ -78,7 +79,8 @@ public class InvoiceRequestTests
     {
         var cheque = Cheque();
         cheque.IsRefund = true;
-        cheque.DiscountSum = -2;
+        cheque.DiscountSum = 2;
+        cheque.IncreaseSum = 1;
 
         var refund = Json(InvoiceRequest.CreateReturn(cheque, Payments, "VMI-1", "17"));
         var preorder = Json(InvoiceRequest.CreatePreorder(cheque));
@@ -88,7 +90,7 @@ public class InvoiceRequestTests
         Assert.Equal(new[] { 4m, 5.5m }, refund["payouts"].Select(p => (decimal)p["amount"]));
         Assert.Equal("VMI-1", (string)refund["returned_document_cash_register_registration_no"]);
         Assert.Equal("17", (string)refund["returned_document_number"]);
-        Assert.Equal("discount:-2", $"{refund["discounts_additions"][0]["type"]}:{refund["discounts_additions"][0]["amount"]}");
+        Assert.Equal(new[] { "discount:2", "addition:1" }, refund["discounts_additions"].Select(d => $"{d["type"]}:{d["amount"]}"));
 
         Assert.Null(preorder["payments"]);
         Assert.Null(preorder["payouts"]);

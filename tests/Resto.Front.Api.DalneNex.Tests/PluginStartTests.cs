@@ -108,11 +108,11 @@ public class PluginStartTests
     }
 
     [Fact]
-    public void ClosingAnOrderWhosePrepaymentEqualsItsTotalIsCancelled()
+    public void ClosingAnOrderWhosePrepaymentEqualsItsDiscountedTotalIsCancelled()
     {
         using var host = WithDevice();
 
-        var output = host.Run("sale 7004 Soup:1:10:20 prepaid=10");
+        var output = host.Run("sale 7004 Soup:1:10:20 discount=2 prepaid=8");
 
         Assert.Contains("Cancelled: The prepayment equals the order total", output);
         Assert.Equal(Resto.Front.Api.Data.Orders.OrderStatus.NotClosed, host.Host.GetOrder(7004).Status);

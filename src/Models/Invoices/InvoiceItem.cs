@@ -107,7 +107,7 @@ internal sealed class InvoiceItem
             // A positive IncreaseSum becomes an addition entry, also in amount mode.
             if (chequeSale.IncreaseSum > default(decimal))
             {
-                invoiceDiscountAdditions = [];
+                invoiceDiscountAdditions ??= [];
                 invoiceDiscountAdditions.Add(InvoiceDiscountAddition.Create(chequeSale.IncreaseSum.GetValueOrDefault(), Language.Addition, InvoiceModeType.Amount.GetEnumMemberValue(), DiscountAdditionType.Addition.GetEnumMemberValue()));
             }
 

@@ -191,9 +191,9 @@ namespace Resto.Front.Api.DalneNex.Models.Invoices
         {
             if ((discountSum == 0.00M) && (additions == 0.00M)) return this;
             var list = new List<InvoiceDiscountAddition>();
-            // An entry is added only for a sum below zero. It is sent in amount mode with the
+            // An entry is added only for a sum above zero. It is sent in amount mode with the
             // localized label.
-            if (discountSum < 0.00M)
+            if (discountSum > 0.00M)
             {
                 list.Add(InvoiceDiscountAddition.Create(
                   discountSum,
@@ -201,7 +201,7 @@ namespace Resto.Front.Api.DalneNex.Models.Invoices
                   Enums.InvoiceModeType.Amount.GetEnumMemberValue(),
                   Enums.DiscountAdditionType.Discount.GetEnumMemberValue()));
             }
-            if (additions < 0.00M)
+            if (additions > 0.00M)
             {
                 list.Add(InvoiceDiscountAddition.Create(
                   additions,

@@ -64,7 +64,8 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisterFactories
             }
 
             // Guest bills resolve to the point of sale whose cash register is this device; Single
-            // throws if none or several match.
+            // throws if none or several match. The previous device's subscription is released first.
+            _disposableGuestBill?.Dispose();
             _disposableGuestBill = _pluginContextWrapper.Notification.BillChequePosResolving.Subscribe(_ =>
             {
                 return _pluginContextWrapper.Operation.GetHostTerminalPointsOfSale().Single(pos => pos.CashRegister.Id == deviceId);

@@ -159,12 +159,13 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisters
             var response = _httpSender.SendAsync<Models.Invoices.Responses.InvoiceResponse,
                 Models.CashWithdrawalInsertionRequest>(cashWithdrawalInsertionRequest, sendType).Result;
 
-            // A failed pay-in or pay-out shows a popup instead of throwing. Register data is still
-            // queried and returned.
+            // A failed pay-in or pay-out shows a popup and then throws, so the host does not record
+            // the cash operation.
             if (!response.IsSuccessful)
             {
                 _log.DebugError(nameof(response.ErrorMessage), response.ErrorMessage);
                 viewManager.ShowErrorPopup(response.ErrorMessage);
+                throw new PaymentActionFailedException(response.ErrorMessage);
             }
             else
             {
@@ -300,7 +301,7 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisters
 
         /// <summary>
         /// Collects every sale without a tax id instead of stopping at the first. Each entry reads
-        /// "NoTaxHasBeenSet: name: code". An empty sales list yields true.
+        /// "NoTaxHasBeenSet: name: code", one a line. An empty sales list yields true.
         /// </summary>
         private bool HasTax(List<ChequeSale> sales, out string error)
         {
@@ -311,6 +312,7 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisters
             {
                 if (string.IsNullOrEmpty(sale.TaxId))
                 {
+                    if (errorText.Length > 0) errorText.AppendLine();
                     errorText.Append(string.Join(": ", Resources.Language.NoTaxHasBeenSet, sale.Name, sale.Code));
                 }
             }
@@ -364,9 +366,9 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisters
         {
             _log.StartMethod();
 
-            // Takes the most recently saved document for the order. Refunds are saved too, so this
-            // can be an earlier refund's number rather than the sale's.
-            var lastOne = _transactionStorage.GetByOrderId(chequeTask.OrderId).LastOrDefault();
+            // Takes the earliest saved document for the order, the sale: refunds are saved too, after
+            // the sale they return.
+            var lastOne = _transactionStorage.GetByOrderId(chequeTask.OrderId).OrderBy(x => x.Id).FirstOrDefault();
 
             // Without a stored document for this order the refund is rejected before any request
             // is sent.
@@ -619,6 +621,12 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisters
             var response = _httpSender.SendAsync<
                 Models.Invoices.Responses.InvoiceResponse,
                 Models.NonfiscalReceipt>(nonfiscalReceipt, Enums.SendType.NonFiscalReceipt).Result;
+
+            if (!response.IsSuccessful)
+            {
+                _log.DebugError("Error print text", response);
+                throw new PaymentActionFailedException(response.ErrorMessage);
+            }
 
             var printerRef = _pluginContextWrapper.Operation.TryGetReceiptChequePrinter();
             _printer.Print(response.ReceiptTxt, printerRef);

@@ -39,10 +39,10 @@ internal sealed class Report : IReport
         var response = _httpSender.SendAsync<ReportResponse, string>(requestModel, sendType).Result;
         if (!response.IsSuccessful)
         {
-            // A failed reply is only logged; nothing is printed and no exception reaches the
-            // caller.
+            // A failed reply is logged and thrown; nothing is printed, so the host does not
+            // record the report as done.
             _log.DebugError($"Error print report", response);
-            return;
+            throw new Resto.Front.Api.Exceptions.PaymentActionFailedException(response.ErrorMessage);
         }
 
         // The report goes to the terminal's report printer, not the cheque printer.

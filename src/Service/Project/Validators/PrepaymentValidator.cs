@@ -28,9 +28,9 @@ namespace Resto.Front.Api.DalneNex.Service.Project.Validators
             {
                 var prepayment = this.GetPrepay(order);
 
-                // Compares against FullSum. For example, FullSum 100 with prepaid payments of 100
+                // Compares against ResultSum. For example, ResultSum 100 with prepaid payments of 100
                 // cancels the closing with a localized message.
-                if (order.FullSum == prepayment)
+                if (order.ResultSum == prepayment)
                 {
                     _log.DebugError("Prepayment Amount Equals Total");
                     throw new OperationCanceledException
