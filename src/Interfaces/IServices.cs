@@ -81,7 +81,7 @@ internal interface ITransactionStorage
 {
     void Save(Guid orderId, int orderNumber, int invoiceNumber, string receiptTxt);
 
-    Transaction? GetBeInvoiceNumber(int invoiceNumber);
+    Transaction? GetByInvoiceNumber(int invoiceNumber);
 
     Transaction? GetLast();
 
@@ -114,7 +114,7 @@ internal interface IQueryInfoManager
 {
     QueryInfoResult GetQueryInfoResult();
 
-    DirectIoResult InitialCommandCode(QueryInfoType queryInfoType);
+    DirectIoResult ExecuteCommand(QueryInfoType queryInfoType);
 }
 
 internal interface IDocumentHandler

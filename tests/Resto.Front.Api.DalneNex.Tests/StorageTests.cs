@@ -48,8 +48,8 @@ public class StorageTests
         storage.Save(refund, 8, invoice + 1, "refund text");
 
         Assert.Equal("refund text", storage.GetLast().ReceiptTxt);
-        Assert.Equal(sale, storage.GetBeInvoiceNumber(invoice).OrderId);
-        Assert.Null(storage.GetBeInvoiceNumber(-invoice));
+        Assert.Equal(sale, storage.GetByInvoiceNumber(invoice).OrderId);
+        Assert.Null(storage.GetByInvoiceNumber(-invoice));
         Assert.Equal(new[] { "sale text", "refund text" }, storage.GetByOrderId(refund).OrderBy(x => x.Id).Select(x => x.ReceiptTxt));
         Assert.Equal(new[] { "sale text" }, storage.GetByOrderId(sale).Select(x => x.ReceiptTxt));
         Assert.Empty(storage.GetByOrderId(null));

@@ -78,7 +78,7 @@ internal sealed class InvoicePrintBlocks
         var formatCustomData = GetCustomData(payments);
         beforeFooter.AddRange(formatCustomData);
         beforeFooter.AddRange(AddTextWithoutSections(textAfterCheque));
-        beforeFooter = MovingQrCodeDown(beforeFooter);
+        beforeFooter = MoveQrCodeDown(beforeFooter);
 
         return Create(afterItems, beforeFooter, beforeItems);
     }
@@ -139,10 +139,10 @@ internal sealed class InvoicePrintBlocks
     /// OrderBy is stable and false sorts before true, so QR blocks move to the end while the rest
     /// keep their order: [qr, A, B] becomes [A, B, qr]. A block with a null Type sorts first.
     /// </summary>
-    private static List<InvoicePrintBlock> MovingQrCodeDown(List<InvoicePrintBlock> footer)
+    private static List<InvoicePrintBlock> MoveQrCodeDown(List<InvoicePrintBlock> footer)
     {
-        var qr = footer.OrderBy(x => x.Type?.Equals(FormatDocumentType.Qr.GetEnumMemberValue(), StringComparison.InvariantCultureIgnoreCase));
-        return qr.ToList();
+        var sortedFooter = footer.OrderBy(x => x.Type?.Equals(FormatDocumentType.Qr.GetEnumMemberValue(), StringComparison.InvariantCultureIgnoreCase));
+        return sortedFooter.ToList();
     }
 
     private static List<InvoicePrintBlock> GetCustomData(IReadOnlyList<IPaymentItem> payments)

@@ -34,8 +34,8 @@ namespace Resto.Front.Api.DalneNex.Models.Invoices
             string registrationNo = null,
             string returnedDocumentNumber = null)
         {
-            Returned_document_cash_register_registration_no = registrationNo;
-            Returned_document_number = returnedDocumentNumber;
+            ReturnedDocumentCashRegisterRegistrationNo = registrationNo;
+            ReturnedDocumentNumber = returnedDocumentNumber;
             DiscountsAdditions = discountsAdditions;
             VoidedItems = voidedItems;
             PrintBlocks = printBlocks;
@@ -70,10 +70,10 @@ namespace Resto.Front.Api.DalneNex.Models.Invoices
         public List<InvoicePayment> Payouts { get; private set; }
 
         [JsonProperty("returned_document_cash_register_registration_no", NullValueHandling = NullValueHandling.Ignore)]
-        public string Returned_document_cash_register_registration_no { get; private set; }
+        public string ReturnedDocumentCashRegisterRegistrationNo { get; private set; }
 
         [JsonProperty("returned_document_number", NullValueHandling = NullValueHandling.Ignore)]
-        public string Returned_document_number { get; private set; }
+        public string ReturnedDocumentNumber { get; private set; }
 
         internal static InvoiceRequest Create(
             List<InvoiceDiscountAddition> discountsAdditions,
@@ -143,8 +143,8 @@ namespace Resto.Front.Api.DalneNex.Models.Invoices
 
         private InvoiceRequest AddReturnedDocument(string returnedRegistrationNo, string returnedDocumentNumber)
         {
-            Returned_document_cash_register_registration_no = returnedRegistrationNo;
-            Returned_document_number = returnedDocumentNumber;
+            ReturnedDocumentCashRegisterRegistrationNo = returnedRegistrationNo;
+            ReturnedDocumentNumber = returnedDocumentNumber;
             return this;
         }
 
@@ -166,13 +166,13 @@ namespace Resto.Front.Api.DalneNex.Models.Invoices
             return this;
         }
 
-        private InvoiceRequest AddInvoiceItem(List<ChequeSale> Sales)
+        private InvoiceRequest AddInvoiceItem(List<ChequeSale> sales)
         {
-            Items = InvoiceItem.Create(Sales);
+            Items = InvoiceItem.Create(sales);
             return this;
         }
 
-        private InvoiceRequest AddVoidedItems(List<ChequeSale> Sales)
+        private InvoiceRequest AddVoidedItems(List<ChequeSale> sales)
         {
             return this;
         }

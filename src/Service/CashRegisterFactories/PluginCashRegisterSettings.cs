@@ -150,11 +150,11 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisterFactories
 
         private List<FiscalRegisterTaxItem> GetTaxes()
         {
-            var mempVatRateEntity = _storage.GetVatRateEntity();
+            var vatRateEntity = _storage.GetVatRateEntity();
 
             // With no stored VAT entity, a single placeholder item with code "-1" and rate 0 is
             // offered, so the list is never empty.
-            if (mempVatRateEntity == null)
+            if (vatRateEntity == null)
             {
                 return new List<FiscalRegisterTaxItem>(1)
                 {
@@ -163,15 +163,15 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisterFactories
             }
             
             var taxItems = new List<FiscalRegisterTaxItem>();
-            var items = mempVatRateEntity?.Items ?? new List<VatItem>();
+            var items = vatRateEntity?.Items ?? new List<VatItem>();
             foreach (var item in items)
             {
                 // Builds display text such as "Standard: 20%" from a description "Standard" and a
                 // rate of 20.
-                var vatFooName = string.Join(": ",
+                var vatName = string.Join(": ",
                     item.Description,
                     $"{item.RatePercent}%");
-                taxItems.Add(new FiscalRegisterTaxItem(item.Code, item.IsActive, false, (decimal)item.RatePercent, vatFooName));
+                taxItems.Add(new FiscalRegisterTaxItem(item.Code, item.IsActive, false, (decimal)item.RatePercent, vatName));
             }
 
             return taxItems;

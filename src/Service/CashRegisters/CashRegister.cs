@@ -25,7 +25,7 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisters
     /// </summary>
     internal sealed class CashRegister : ICashRegister
     {
-        private readonly IPluginCashRegisterSettings _pluginCashRegister;
+        private readonly IPluginCashRegisterSettings _pluginCashRegisterSettings;
         private readonly IPluginContextWrapper _pluginContextWrapper;
         private readonly IPrepaymentValidator _prepaymentValidator;
         private readonly ITransactionStorage _transactionStorage;
@@ -67,7 +67,7 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisters
         /// </summary>
         private CashRegister(Guid deviceId, IServiceProvider serviceProvider)
         {
-            _pluginCashRegister = serviceProvider.GetRequiredService<IPluginCashRegisterSettings>();
+            _pluginCashRegisterSettings = serviceProvider.GetRequiredService<IPluginCashRegisterSettings>();
             _pluginContextWrapper = serviceProvider.GetRequiredService<IPluginContextWrapper>();
             _prepaymentValidator = serviceProvider.GetRequiredService<IPrepaymentValidator>();
             _transactionStorage = serviceProvider.GetRequiredService<ITransactionStorage>();
@@ -126,7 +126,7 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisters
             DirectIoResult result;
             if (Enum.TryParse(task.CommandCode, out Enums.QueryInfoType queryInfoType))
             {
-                result = _queryInfoManager.InitialCommandCode(queryInfoType);
+                result = _queryInfoManager.ExecuteCommand(queryInfoType);
             }
             else
             {
@@ -368,11 +368,11 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisters
 
             // Takes the earliest saved document for the order, the sale: refunds are saved too, after
             // the sale they return.
-            var lastOne = _transactionStorage.GetByOrderId(chequeTask.OrderId).OrderBy(x => x.Id).FirstOrDefault();
+            var saleTransaction = _transactionStorage.GetByOrderId(chequeTask.OrderId).OrderBy(x => x.Id).FirstOrDefault();
 
             // Without a stored document for this order the refund is rejected before any request
             // is sent.
-            if (lastOne == null)
+            if (saleTransaction == null)
             {
                 _log.DebugError("returned document number is empty");
                 throw new PaymentActionFailedException("Returned document number is empty");
@@ -380,7 +380,7 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisters
 
             var paymentItems = order?.Payments ?? Array.Empty<IPaymentItem>();
 
-            var invoiceRequest = Models.Invoices.InvoiceRequest.CreateReturn(chequeTask, paymentItems, _returnedRegistrationNo, lastOne.InvoiceNumber.ToString());
+            var invoiceRequest = Models.Invoices.InvoiceRequest.CreateReturn(chequeTask, paymentItems, _returnedRegistrationNo, saleTransaction.InvoiceNumber.ToString());
             var response = _httpSender.SendAsync<
                 Models.Invoices.Responses.InvoiceResponse,
                 Models.Invoices.InvoiceRequest>(invoiceRequest, Enums.SendType.Return).Result;
@@ -448,7 +448,7 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisters
             {
                 State = _deviceState,
                 Comment = _deviceState.ToString(),
-                Settings = _pluginCashRegister.DeviceSettings
+                Settings = _pluginCashRegisterSettings.DeviceSettings
             };
         }
 
@@ -639,7 +639,7 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisters
         public void Setup(DeviceSettings settings)
         {
             _log.StartMethod();
-            _pluginCashRegister.Update(settings);
+            _pluginCashRegisterSettings.Update(settings);
             _log.FinishMethod();
         }
     }

@@ -9,7 +9,7 @@ namespace Resto.Front.Api.DalneNex.Service.Project
 {
     internal sealed class Printer : IPrinter
     {
-        private const string OldValue = "QR:center:";
+        private const string QrPrefix = "QR:center:";
         private readonly IPluginContextWrapper _pluginContext;
         private readonly ILog _log;
 
@@ -91,9 +91,9 @@ namespace Resto.Front.Api.DalneNex.Service.Project
 
                         // The prefix is removed only when the line starts with it, and that check
                         // is case-sensitive: "QR:center:abc" gives "abc".
-                        if (element.StartsWith(OldValue))
+                        if (element.StartsWith(QrPrefix))
                         {
-                            qrData = element.Replace(OldValue, "");
+                            qrData = element.Replace(QrPrefix, "");
                         }
 
                         documentCreator.AddQRCode(qrData);

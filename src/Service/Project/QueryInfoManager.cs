@@ -44,9 +44,9 @@ namespace Resto.Front.Api.DalneNex.Service.Project
                 if (type == QueryInfoType.None)
                     continue;
 
-                var resourceName = Language.ResourceManager.GetString(type.ToString());
+                var label = Language.ResourceManager.GetString(type.ToString());
 
-                commandList.Add(new SupportedCommand(type.ToString(), resourceName));
+                commandList.Add(new SupportedCommand(type.ToString(), label));
             }
 
             var queryInfoResult = new QueryInfoResult { SupportedCommands = commandList };
@@ -60,7 +60,7 @@ namespace Resto.Front.Api.DalneNex.Service.Project
         /// Errors are returned under "Error" and outcomes under "Message". The document is always
         /// empty because reprinting goes straight to the printer.
         /// </summary>
-        public DirectIoResult InitialCommandCode(QueryInfoType queryInfoType)
+        public DirectIoResult ExecuteCommand(QueryInfoType queryInfoType)
         {
             _log.StartMethod(nameof(queryInfoType) + " is", queryInfoType);
 
@@ -124,7 +124,7 @@ namespace Resto.Front.Api.DalneNex.Service.Project
                 return string.Format(Language.InvalidNumberFormat, invoiceNumberString);
             }
 
-            var transaction = _transactionStorage.GetBeInvoiceNumber(invoiceNumber);
+            var transaction = _transactionStorage.GetByInvoiceNumber(invoiceNumber);
 
             return Print(transaction);
         }

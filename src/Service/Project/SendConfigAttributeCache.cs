@@ -8,8 +8,8 @@ internal class SendConfigAttributeCache : ISendConfigAttributeCache
 {
     private IPluginCashRegisterSettings _pluginCashRegisterSettings;
 
-    private const string _cash_register_id = "{cash_register_id}";
-    private const string _registration_id = "{registration_id}";
+    private const string _cashRegisterIdPlaceholder = "{cash_register_id}";
+    private const string _registrationIdPlaceholder = "{registration_id}";
 
     public Dictionary<SendType, SendConfigAttribute> Cache { get; private set; } = new();
 
@@ -24,22 +24,22 @@ internal class SendConfigAttributeCache : ISendConfigAttributeCache
         // The dictionary is filled separately and assigned at the end, so Cache never holds a
         // half-built set.
         var attributes = new Dictionary<SendType, SendConfigAttribute>();
-        var enumIntegerFormatValues = Enum.GetValues(typeof(SendType));
-        foreach (SendType form in enumIntegerFormatValues)
+        var sendTypes = Enum.GetValues(typeof(SendType));
+        foreach (SendType sendType in sendTypes)
         {
-            var attr = form.GetType().GetField(form.ToString())?
+            var attr = sendType.GetType().GetField(sendType.ToString())?
                 .GetCustomAttributes(typeof(SendConfigAttribute), false).FirstOrDefault();
             // Enum members without SendConfigAttribute get no entry, so lookups for them miss.
-            if (attr is not SendConfigAttribute statusGet)
+            if (attr is not SendConfigAttribute sendConfigAttribute)
             {
                 continue;
             }
 
             // Placeholders are replaced with settings read now; later settings changes need
             // another initialization.
-            statusGet.UpdateUrl(_cash_register_id, _pluginCashRegisterSettings.CashRegisterIdSettings.Value);
-            statusGet.UpdateUrl(_registration_id, _pluginCashRegisterSettings.RegistrationIdSettings.Value);
-            attributes.Add(form, statusGet);
+            sendConfigAttribute.UpdateUrl(_cashRegisterIdPlaceholder, _pluginCashRegisterSettings.CashRegisterIdSettings.Value);
+            sendConfigAttribute.UpdateUrl(_registrationIdPlaceholder, _pluginCashRegisterSettings.RegistrationIdSettings.Value);
+            attributes.Add(sendType, sendConfigAttribute);
         }
         Cache = attributes;
     }

@@ -42,7 +42,7 @@ namespace Resto.Front.Api.DalneNex.Service.Storages
         /// Returns the first row with this invoice number, or null if none matches. If several rows
         /// share the number, no order decides which one comes back.
         /// </summary>
-        public Transaction? GetBeInvoiceNumber(int invoiceNumber)
+        public Transaction? GetByInvoiceNumber(int invoiceNumber)
         {
             lock (_lock)
             {

@@ -3,19 +3,19 @@ using Newtonsoft.Json;
 namespace Resto.Front.Api.DalneNex.Models.Invoices.Responses
 {
     /// <summary>
-    /// One localized text of a service error. The JSON key "description" maps to Descript.
+    /// One localized text of a service error. The JSON key "description" maps to Text.
     /// </summary>
     internal class Description
     {
         [JsonConstructor]
-        private Description(string descript, string locale)
+        private Description(string text, string locale)
         {
-            Descript = descript;
+            Text = text;
             Locale = locale;
         }
 
         [JsonProperty("description")]
-        public string Descript { get; private set; }
+        public string Text { get; private set; }
 
         [JsonProperty("locale")]
         public string Locale { get; private set; }
