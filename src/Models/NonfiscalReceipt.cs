@@ -1,4 +1,3 @@
-using System.Xml.Linq;
 using Newtonsoft.Json;
 using Resto.Front.Api.Data.Print;
 using Resto.Front.Api.DalneNex.Models.Invoices;
@@ -16,7 +15,7 @@ internal sealed class NonfiscalReceipt
 
     internal static NonfiscalReceipt Create(Document document)
     {
-        var elements = ((XElement)document)?.Elements() ?? [];
+        var elements = document?.Markup?.Elements() ?? [];
         return new NonfiscalReceipt
         {
             PrintBlocks = elements.Select(element => InvoicePrintBlock.Create(element.Value, element.Name.LocalName)).ToList()

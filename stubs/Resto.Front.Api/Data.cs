@@ -11,8 +11,6 @@ namespace Resto.Front.Api.Data.Print
     public sealed class Document
     {
         public XElement Markup { get; set; }
-
-        public static explicit operator XElement(Document document) => document?.Markup;
     }
 
     public interface IPrinterQueueRef

@@ -73,8 +73,8 @@ internal sealed class InvoicePrintBlocks
         };
 
         beforeItems.AddRange(GetTextBeforeCheque(textBeforeCheque.Markup));
-        beforeItems.AddRange(GetAdditionalByName((XElement)textAfterCheque, FormatDocumentType.Header.GetEnumMemberValue()));
-        var beforeFooter = GetAdditionalByName((XElement)textAfterCheque, FormatDocumentType.Footer.GetEnumMemberValue());
+        beforeItems.AddRange(GetAdditionalByName(textAfterCheque?.Markup, FormatDocumentType.Header.GetEnumMemberValue()));
+        var beforeFooter = GetAdditionalByName(textAfterCheque?.Markup, FormatDocumentType.Footer.GetEnumMemberValue());
         var formatCustomData = GetCustomData(payments);
         beforeFooter.AddRange(formatCustomData);
         beforeFooter.AddRange(AddTextWithoutSections(textAfterCheque));

@@ -81,9 +81,7 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisterFactories
         private void InitializationVat()
         {
             // No request payload is passed for the VAT rates call.
-            string getVatInfoRequest = null;
-            var task = _httpSender.SendAsync<VatRateResponse, string>(getVatInfoRequest, SendType.VatRates);
-            var responseVatRates = task.Result;
+            var responseVatRates = _httpSender.SendAsync<VatRateResponse, string>(null, SendType.VatRates).Result;
 
             if (!responseVatRates.IsSuccessful)
             {
@@ -98,14 +96,7 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisterFactories
 
         public void Dispose()
         {
-            try
-            {
-                _disposableGuestBill?.Dispose();
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            _disposableGuestBill?.Dispose();
         }
     }
 }

@@ -171,7 +171,7 @@ namespace Resto.Front.Api.DalneNex.Service.CashRegisterFactories
                 var vatName = string.Join(": ",
                     item.Description,
                     $"{item.RatePercent}%");
-                taxItems.Add(new FiscalRegisterTaxItem(item.Code, item.IsActive, false, (decimal)item.RatePercent, vatName));
+                taxItems.Add(new FiscalRegisterTaxItem(item.Code, item.IsActive, false, item.RatePercent, vatName));
             }
 
             return taxItems;

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Resto.Front.Api.Data.Print;
 using Resto.Front.Api.DalneNex.Extension;
 using Resto.Front.Api.DalneNex.Interfaces;
@@ -76,12 +75,10 @@ namespace Resto.Front.Api.DalneNex.Service.Project
                 // trailing "\r".
                 var lines = receiptTxt?.Split(new[] { "\n" }, StringSplitOptions.RemoveEmptyEntries) ?? Array.Empty<string>();
 
-                var elements = lines.ToList();
-
                 var documentCreator = new DocumentCreator();
                 var qrData = string.Empty;
 
-                foreach (var element in elements)
+                foreach (var element in lines)
                 {
                     // Any line containing "qr", in any letter case, is printed as a QR code
                     // instead of text.

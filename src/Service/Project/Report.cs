@@ -32,11 +32,9 @@ internal sealed class Report : IReport
             throw new InvalidOperationException($"Incorrect document type selected. {sendType}");
         }
 
-        string requestModel = null;
-        
         // Reports carry no request body, so a null model is sent. The call blocks until the HTTP
         // reply arrives.
-        var response = _httpSender.SendAsync<ReportResponse, string>(requestModel, sendType).Result;
+        var response = _httpSender.SendAsync<ReportResponse, string>(null, sendType).Result;
         if (!response.IsSuccessful)
         {
             // A failed reply is logged and thrown; nothing is printed, so the host does not
